@@ -1,3 +1,4 @@
+using AlroZa;
 using RenteNor.Config;
 using RenteNor.Utils;
 using System.Collections.Generic;

@@ -9,11 +9,11 @@ public class GameLog
     /// </summary>
     public static void Log(string fileName, string method, string str = null)
     {
-
+        Debug.Log("[" + fileName + "][" + method + "] " + str);
     }
 
     public static void LogError(string fileName, string method, string str = null)
     {
-
+        Debug.LogError("[" + fileName + "][" + method + "] " + str);
     }
 }

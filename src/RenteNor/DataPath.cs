@@ -1,0 +1,10 @@
+namespace RenteNor
+{
+    /// <summary>
+    /// The root folder ObjectStorage keeps its files under.
+    /// </summary>
+    public interface DataPath
+    {
+        string Path { get; }
+    }
+}
