@@ -3,7 +3,8 @@ using System;
 namespace AlroZa
 {
     /// <summary>
-    /// A fixed-capacity byte buffer with Java NIO semantics: position, limit, Flip, Compact; multi-byte values are big-endian.
+    /// A fixed-capacity byte buffer with a position and a limit as in Java NIO (Flip, Compact, Remaining), where the
+    /// limit is the end of the data: writing moves it along and Clear empties the buffer. Values are big-endian.
     /// </summary>
     public class ByteBuffer
     {
@@ -14,7 +15,6 @@ namespace AlroZa
         public ByteBuffer(int capacity)
         {
             buffer = new byte[capacity];
-            limit = capacity;
         }
 
         public void PutShort(short value)
@@ -29,12 +29,13 @@ namespace AlroZa
 
         public void Put(byte[] src, int length)
         {
-            if (length > limit - position)
+            if (length > buffer.Length - position)
             {
                 throw new InvalidOperationException("Buffer overflow");
             }
             Array.Copy(src, 0, buffer, position, length);
             position += length;
+            limit = Math.Max(limit, position);
         }
 
         public void Get(byte[] dst)
@@ -61,9 +62,6 @@ namespace AlroZa
             position = (int)newPosition;
         }
 
-        /// <summary>
-        /// The limit: the end of the readable data after Flip, the capacity while writing.
-        /// </summary>
         public long Length()
         {
             return limit;
@@ -82,7 +80,7 @@ namespace AlroZa
         public void Clear()
         {
             position = 0;
-            limit = buffer.Length;
+            limit = 0;
         }
 
         public void Flip()
@@ -92,14 +90,14 @@ namespace AlroZa
         }
 
         /// <summary>
-        /// Moves the unread bytes to the start and makes the buffer ready for writing after them.
+        /// Moves the unread bytes to the start, ready for writing after them.
         /// </summary>
         public void Compact()
         {
             int remaining = limit - position;
             Array.Copy(buffer, position, buffer, 0, remaining);
             position = remaining;
-            limit = buffer.Length;
+            limit = remaining;
         }
     }
 }

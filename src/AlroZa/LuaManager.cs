@@ -66,7 +66,9 @@ namespace AlroZa
         {
             // Dots become backslashes and everything up to the last slash is dropped, for example
             // ui/login.view becomes login\view and then LuaScripts/login\view.lua. A name without
-            // a slash is kept whole.
+            // a slash is kept whole. A .lua ending, which Import appends, is dropped first.
+            if (luaPath.EndsWith(".lua"))
+                luaPath = luaPath.Substring(0, luaPath.Length - 4);
             luaPath = luaPath.Replace('.', '\\');
             luaPath = luaPath.Substring(luaPath.LastIndexOf('/') + 1);
             byte[] file;
