@@ -1,4 +1,3 @@
-using System.Reflection;
 using AlroZa;
 using RenteNor.Config;
 using UnityEngine;
@@ -11,7 +10,7 @@ public class StartTests
     {
         Scene.New();
         UIManager.gameObjectsDic.Clear();
-        typeof(ConfigManager<GameConfig>).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        Scene.ResetConfig();
         GameStart start = new GameObject("Main").AddComponent<GameStart>();
         start.serverURL = Scene.Server();
         start.configURL = Scene.Server() + "config.json?version={0}&time={1}";

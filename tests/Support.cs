@@ -1,9 +1,14 @@
 using System;
+using System.Buffers.Binary;
 using System.IO;
+using System.IO.Compression;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
 using System.Threading;
 using AlroZa;
+using RenteNor.Config;
 using RenteNor.Encrypt;
 using UnityEngine;
 using Xunit;
@@ -94,6 +99,66 @@ public static class Scene
             serverURL = "http://127.0.0.1:" + port + "/";
         }
         return serverURL;
+    }
+
+    /// <summary>
+    /// A new ConfigManager, as in a fresh start of the program.
+    /// </summary>
+    public static void ResetConfig()
+    {
+        typeof(ConfigManager<GameConfig>).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+    }
+
+    /// <summary>
+    /// A PNG of one colour, for the tests' own pictures.
+    /// </summary>
+    public static byte[] Png(int width, int height, byte r, byte g, byte b)
+    {
+        MemoryStream raw = new MemoryStream();
+        using (ZLibStream zlib = new ZLibStream(raw, CompressionLevel.Fastest, true))
+        {
+            for (int y = 0; y < height; y++)
+            {
+                zlib.WriteByte(0);
+                for (int x = 0; x < width; x++)
+                {
+                    zlib.Write(new byte[] { r, g, b, 255 }, 0, 4);
+                }
+            }
+        }
+        MemoryStream png = new MemoryStream();
+        png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
+        byte[] header = new byte[13];
+        BinaryPrimitives.WriteInt32BigEndian(header, width);
+        BinaryPrimitives.WriteInt32BigEndian(header.AsSpan(4), height);
+        header[8] = 8;
+        header[9] = 6;
+        Chunk(png, "IHDR", header);
+        Chunk(png, "IDAT", raw.ToArray());
+        Chunk(png, "IEND", new byte[0]);
+        return png.ToArray();
+    }
+
+    private static void Chunk(MemoryStream png, string type, byte[] data)
+    {
+        byte[] typed = new byte[data.Length + 4];
+        Encoding.ASCII.GetBytes(type).CopyTo(typed, 0);
+        data.CopyTo(typed, 4);
+        byte[] number = new byte[4];
+        BinaryPrimitives.WriteInt32BigEndian(number, data.Length);
+        png.Write(number, 0, 4);
+        png.Write(typed, 0, typed.Length);
+        uint crc = 0xFFFFFFFF;
+        foreach (byte b in typed)
+        {
+            crc ^= b;
+            for (int k = 0; k < 8; k++)
+            {
+                crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
+            }
+        }
+        BinaryPrimitives.WriteUInt32BigEndian(number, ~crc);
+        png.Write(number, 0, 4);
     }
 
     public static int FreePort()
