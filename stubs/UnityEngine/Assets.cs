@@ -54,34 +54,32 @@ namespace UnityEngine
             return null;
         }
 
-        // Prefab format: {"name": "...", "active": true, "components": [...], "children": [...]}.
-        // A component is a type name (full or short), or an object {"type": "...", field: value...}
-        // whose other keys set the component's fields. Children use the same format. The result is
-        // a template outside the scene; Instantiate puts a copy in the scene.
+        // Prefab format: {"name": "...", "components": ["type name (full or short)", ...], "children": [...]},
+        // children in the same format. The result is a template outside the scene; Instantiate puts a copy
+        // in the scene.
         private static GameObject LoadPrefab(JObject json, string defaultName, Transform parent)
         {
             GameObject go = new GameObject((string)json["name"] ?? defaultName, false);
             go.transform.SetParent(parent);
-            go.SetActive((bool?)json["active"] ?? true);
             foreach (JToken entry in (json["components"] as JArray) ?? new JArray())
             {
-                JObject fields = entry as JObject;
-                string typeName = fields != null ? (string)fields["type"] : (string)entry;
+                string typeName = (string)entry;
                 Type type;
-                if (!componentTypes.TryGetValue(typeName ?? "", out type))
+                if (!componentTypes.TryGetValue(typeName, out type))
                 {
                     type = AppDomain.CurrentDomain.GetAssemblies().SelectMany(Types)
                         .FirstOrDefault(t => typeof(Component).IsAssignableFrom(t) && (t.FullName == typeName || t.Name == typeName));
-                    componentTypes[typeName ?? ""] = type;
+                    componentTypes[typeName] = type;
                 }
                 if (type == null)
                 {
                     Debug.LogWarning("Prefab " + defaultName + ": the component type " + typeName + " is missing.");
                     continue;
                 }
-                Component component = go.GetComponent(type) ?? go.AddComponent(type);
-                fields?.Remove("type");
-                JsonUtility.FromJsonOverwrite(fields?.ToString() ?? "{}", component);
+                if (go.GetComponent(type) == null)
+                {
+                    go.AddComponent(type);
+                }
             }
             foreach (JToken child in (json["children"] as JArray) ?? new JArray())
             {
