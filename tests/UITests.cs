@@ -84,6 +84,7 @@ public class UITests
         label.AddComponent<Text>().text = "loading";
         label.AddComponent<LangText>();
         Assert.Equal("Loading...", label.GetComponent<Text>().text);
+        Assert.Equal("ever-story", label.GetComponent<Text>().font.name);
     }
 
     private class Recorder : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler, ISubmitHandler
