@@ -62,7 +62,9 @@ public class LevelTests
         Assert.Equal(2, front.Length);
         Assert.Equal(2, back.Length);
 
-        Scene.Frames(600);
+        int frames = -1;
+        Scene.Until(() => ++frames >= 0 && front.Concat(back).All(x => x.sprite != null));
+        Scene.Frames(600 - frames);
         Assert.All(front.Concat(back), (x) => Assert.Equal(4, x.sprite.texture.width));
         float tint = 25 / 255.0f + 0.8f;
         Assert.All(back, (x) => Assert.Equal(new[] { tint, tint, tint }, new[] { x.color.r, x.color.g, x.color.b }, new FloatNear()));
