@@ -24,9 +24,10 @@ public class LuaManagerTests
         Assert.True(lua.StreamPath);
         Assert.Equal("persistent", lua.GlobalLuaEnv.Global.Get<string>("where"));
 
-        lua.GlobalLuaEnv.DoString("where = nil");
+        lua.GlobalLuaEnv.DoString("where = nil extra = 1");
         lua.Reload();
         Assert.Equal("persistent", lua.GlobalLuaEnv.Global.Get<string>("where"));
+        Assert.Null(lua.GlobalLuaEnv.Global.Get<object>("extra"));
     }
 
     [Fact]
