@@ -16,10 +16,8 @@ namespace UnityEngine
 
         public WWW(string url)
         {
-            task = WebFetch.Start(url, null);
+            task = WebFetch.Start(url);
         }
-
-        public bool isDone => task.IsCompleted;
 
         public override bool keepWaiting => !task.IsCompleted;
 
@@ -44,9 +42,9 @@ namespace UnityEngine
         }
 
         // A GET of an http(s) or file URL.
-        internal static Task<Reply> Start(string url, Action<float> progress) => Task.Run(() => Fetch(url, progress));
+        internal static Task<Reply> Start(string url) => Task.Run(() => Fetch(url));
 
-        private static async Task<Reply> Fetch(string url, Action<float> progress)
+        private static async Task<Reply> Fetch(string url)
         {
             Reply reply = new Reply();
             try
@@ -60,23 +58,10 @@ namespace UnityEngine
                     reply.error = exists ? null : "Cannot open file " + uri.LocalPath;
                     return reply;
                 }
-                using (HttpResponseMessage response = await client.GetAsync(uri, HttpCompletionOption.ResponseHeadersRead))
-                using (Stream stream = await response.Content.ReadAsStreamAsync())
+                using (HttpResponseMessage response = await client.GetAsync(uri))
                 {
                     reply.code = (long)response.StatusCode;
-                    long length = response.Content.Headers.ContentLength ?? 0;
-                    MemoryStream body = new MemoryStream();
-                    byte[] buffer = new byte[16384];
-                    int read;
-                    while ((read = await stream.ReadAsync(buffer, 0, buffer.Length)) > 0)
-                    {
-                        body.Write(buffer, 0, read);
-                        if (length > 0 && progress != null)
-                        {
-                            progress(Math.Min(1f, (float)body.Length / length));
-                        }
-                    }
-                    reply.data = body.ToArray();
+                    reply.data = await response.Content.ReadAsByteArrayAsync();
                     if (reply.code < 200 || reply.code > 299)
                     {
                         reply.error = "HTTP/1.1 " + reply.code + " " + response.ReasonPhrase;
@@ -97,7 +82,6 @@ namespace UnityEngine.Networking
     public class UnityWebRequest
     {
         private volatile bool done;
-        private float progress;
 
         // A GET request.
         public UnityWebRequest(string url)
@@ -108,20 +92,16 @@ namespace UnityEngine.Networking
         public string url { get; set; }
         public DownloadHandler downloadHandler { get; set; }
         public long responseCode { get; private set; }
-        public string error { get; private set; }
 
-        public bool isDone => done;
-
-        // 0..1: received over announced length while running, 1 once done.
-        public float downloadProgress => done ? 1f : progress;
+        // 0 while running, 1 once done.
+        public float downloadProgress => done ? 1f : 0f;
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             UnityWebRequestAsyncOperation operation = new UnityWebRequestAsyncOperation();
-            WebFetch.Start(url, p => progress = p).ContinueWith(t =>
+            WebFetch.Start(url).ContinueWith(t =>
             {
                 responseCode = t.Result.code;
-                error = t.Result.error;
                 if (downloadHandler != null)
                 {
                     downloadHandler.received = t.Result.data ?? new byte[0];
@@ -143,34 +123,13 @@ namespace UnityEngine.Networking
         internal byte[] received;
 
         public byte[] data => received;
-
-        public string text => received == null ? null : Encoding.UTF8.GetString(received);
     }
 
-    public sealed class DownloadHandlerBuffer : DownloadHandler
-    {
-    }
-
-    // The texture decodes from the received data on first read.
+    // The caller decodes data itself (Texture2D.LoadImage).
     public sealed class DownloadHandlerTexture : DownloadHandler
     {
-        private Texture2D decoded;
-
         public DownloadHandlerTexture(bool readable)
         {
-        }
-
-        public Texture2D texture
-        {
-            get
-            {
-                if ((object)decoded == null && received != null)
-                {
-                    Texture2D t = new Texture2D(1, 1);
-                    decoded = t.LoadImage(received) ? t : null;
-                }
-                return decoded;
-            }
         }
     }
 }
