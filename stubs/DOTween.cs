@@ -10,16 +10,14 @@ namespace DG.Tweening
     public enum LoopType
     {
         Restart,
-        Yoyo,
-        Incremental
+        Yoyo
     }
 
     public class Tweener
     {
         private readonly Component target;
         private readonly float duration;
-        // Takes the position along the tween in units of (end - start): 0 is the start, 1 the end,
-        // 2 one step past the end (incremental loops).
+        // Takes the position along the tween: 0 is the start, 1 the end.
         private readonly Action<float> apply;
         private float elapsed;
         private int loops = 1;
@@ -44,12 +42,7 @@ namespace DG.Tweening
 
         private float Position(float t, int loop)
         {
-            switch (loopType)
-            {
-                case LoopType.Yoyo: return loop % 2 == 1 ? 1f - t : t;
-                case LoopType.Incremental: return loop + t;
-                default: return t;
-            }
+            return loopType == LoopType.Yoyo && loop % 2 == 1 ? 1f - t : t;
         }
 
         // False once the tween has finished or its target is gone.

@@ -6,8 +6,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
-
     public delegate void UnityAction<T0>(T0 arg0);
 
     public class UnityEvent<T0>
@@ -81,7 +79,6 @@ namespace UnityEngine.EventSystems
         public Vector2 position { get; set; }
         public int pointerId { get; set; }
         public RaycastResult pointerCurrentRaycast { get; set; }
-        public GameObject pointerPress { get; set; }
     }
 
     public class EventSystem : MonoBehaviour
