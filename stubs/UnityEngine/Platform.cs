@@ -91,15 +91,6 @@ namespace UnityEngine
             }
         }
 
-        public static void DeleteAll()
-        {
-            lock (gate)
-            {
-                Values().Clear();
-                dirty = true;
-            }
-        }
-
         public static void Save()
         {
             lock (gate)
@@ -117,8 +108,6 @@ namespace UnityEngine
         public static string ToJson(object obj) => obj == null ? "" : JsonConvert.SerializeObject(obj, settings);
 
         public static T FromJson<T>(string json) => JsonConvert.DeserializeObject<T>(json, settings);
-
-        public static object FromJson(string json, Type type) => JsonConvert.DeserializeObject(json, type, settings);
 
         public static void FromJsonOverwrite(string json, object objectToOverwrite) => JsonConvert.PopulateObject(json, objectToOverwrite, settings);
 
