@@ -35,8 +35,9 @@ public class Land
         foreach (string image in images)
         {
             string url = "file://" + Path.GetFullPath(image);
-            blocks.Add(CreateBlock(Path.GetFileNameWithoutExtension(image), LandTools._g, url));
-            blocks.Add(CreateBlock(Path.GetFileNameWithoutExtension(image) + "_shadow", LandTools._g2, url));
+            string name = Path.GetFileNameWithoutExtension(image);
+            blocks.Add(CreateBlock(name, LandTools._g, url));
+            blocks.Add(CreateBlock(name + "_shadow", LandTools._g2, url));
         }
     }
 
