@@ -100,36 +100,40 @@ public class NetworkManagerTests
         Assert.Contains("userLabel", (string)Scene.Run("return text")[0]);
     }
 
-    [Fact]
-    public void TheSessionIDHeaderGoesWithTheRequestsAfterSetSessionID()
+    private string seenSessionID;
+
+    /// <summary>
+    /// Points NetworkManager at a server for one request, which notes its sessionID header and answers with the
+    /// given status and the bytes it was sent.
+    /// </summary>
+    private HttpListener AnswerOnce(int status)
     {
         int port = Scene.FreePort();
         HttpListener listener = new HttpListener();
         listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
         listener.Start();
-        string seen = null;
         new Thread(() =>
         {
             HttpListenerContext context = listener.GetContext();
-            seen = context.Request.Headers["sessionID"];
+            seenSessionID = context.Request.Headers["sessionID"];
+            context.Response.StatusCode = status;
+            context.Request.InputStream.CopyTo(context.Response.OutputStream);
             context.Response.Close();
         }).Start();
         NetworkManager.Init("http://127.0.0.1:" + port + "/");
-        NetworkManager.SetSessionID("abc");
-        NetworkManager.SendMessage(1, new byte[0]);
-        Scene.Until(() => seen != null);
-        listener.Stop();
-        NetworkManager.SetSessionID(string.Empty);
-        Assert.Equal("abc", seen);
+        return listener;
     }
 
     [Fact]
-    public void TheErrorHandlerSetFromLuaIsCalled()
+    public void TheSessionIDHeaderGoesWithTheRequestsAfterSetSessionID()
     {
-        Scene.Lua();
-        Scene.Run("CS.AlroZa.NetworkManager.InitErrorHandler(function() failed = true end)");
-        new NetworkManager().ErrorCallBack();
-        Assert.Equal(true, Scene.Run("return failed")[0]);
+        HttpListener listener = AnswerOnce(200);
+        NetworkManager.SetSessionID("abc");
+        NetworkManager.SendMessage(1, new byte[0]);
+        Scene.Until(NetworkManager.HasBufferedMessage);
+        listener.Stop();
+        NetworkManager.SetSessionID(string.Empty);
+        Assert.Equal("abc", seenSessionID);
     }
 
     [Fact]
@@ -144,17 +148,19 @@ public class NetworkManagerTests
     }
 
     [Fact]
-    public void AServerThatIsDownGivesAnErrorAndNoMessage()
+    public void AFailedSendReachesTheLuaErrorHandlerAndNothingIsDecoded()
     {
-        HTTPResponse response = null;
-        new HTTPRequest("http://127.0.0.1:" + Scene.FreePort() + "/", "POST", 5000, (r) => response = r).Start();
-        Assert.NotNull(response.Error);
-        Assert.Null(response.GetResponseBytes());
-
+        Scene.Lua();
+        Scene.Run("failed = 0 CS.AlroZa.NetworkManager.InitErrorHandler(function() failed = failed + 1 end)");
         NetworkManager.Init("http://127.0.0.1:" + Scene.FreePort() + "/");
         NetworkManager.SendMessage(7, Encoding.UTF8.GetBytes("lost"));
-        Thread.Sleep(500);
-        Scene.Frames(5);
+        Scene.Until(() => (long)Scene.Run("return failed")[0] == 1);
+
+        HttpListener listener = AnswerOnce(503);
+        NetworkManager.SendMessage(7, Encoding.UTF8.GetBytes("busy"));
+        Scene.Until(() => (long)Scene.Run("return failed")[0] == 2);
+        listener.Stop();
         Assert.False(NetworkManager.HasBufferedMessage());
+        Assert.DoesNotContain("Exception", Scene.Log.ToString());
     }
 }

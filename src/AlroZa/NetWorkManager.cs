@@ -109,6 +109,11 @@ namespace AlroZa
             {
                 UnityMainThreadDispatcher.Instance().Enqueue(() =>
                 {
+                    if (response.Error != null)
+                    {
+                        Instance.ErrorCallBack();
+                        return;
+                    }
                     byte[] receiveBytes = response.GetResponseBytes();
                     messsageBuffer.DecodeMsg(receiveBytes);
                 });
