@@ -85,6 +85,7 @@ public class TouchTests
     {
         Play(new[] { Finger(5, TouchPhase.Began, 0) });
         Assert.Empty(events);
+        Assert.DoesNotContain("Exception", Scene.Log.ToString());
         Object.Destroy(EventSystem.current.gameObject);
         Scene.Frames(1);
         Play(new[] { Finger(0, TouchPhase.Began, 0) });

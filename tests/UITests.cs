@@ -54,8 +54,13 @@ public class UITests
         Assert.True(view == null);
 
         UIManager.Instance.Clear();
+        Assert.False(UIManager.HadWindow("pop"));
         Scene.Frames(1);
         Assert.Equal(0, UIManager.gameObjectsDic["Pop"].transform.childCount);
+        LuaView again = UIManager.ShowWindow("pop", "UI/Login", "Pop");
+        Assert.Same(UIManager.gameObjectsDic["Pop"].transform, again.transform.parent);
+        Scene.Frames(1);
+        Assert.Equal("Start,OnDestroy,Start", Scene.Run("return table.concat(log, ',')")[0]);
         UIManager.DestroyWindow("pop");
 
         Assert.NotNull(UIManager.Load<LuaView>("UI/Login"));

@@ -44,8 +44,8 @@ namespace AlroZa
         }
 
         /// <summary>
-        /// Destroys every window object under each layer but keeps the layers. _dicWindows is left
-        /// unchanged.
+        /// Destroys every window object under each layer but keeps the layers, and forgets the
+        /// destroyed windows in _dicWindows.
         /// </summary>
         public void Clear()
         {
@@ -53,6 +53,7 @@ namespace AlroZa
             {
                 Empty(item);
             }
+            _dicWindows.Clear();
         }
 
         private void Empty(GameObject gameObject)
