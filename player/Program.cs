@@ -8,6 +8,8 @@ using UnityEngine;
 
 public static class Program
 {
+    private static volatile bool quit;
+
     public static void Main(string[] args)
     {
         string root = AppContext.BaseDirectory;
@@ -26,8 +28,14 @@ public static class Program
         start.serverURL = server;
         start.configURL = server + "config.json?version={0}&time={1}";
 
+        // Ctrl+C ends the frame loop, and the program exits normally, as Unity quits (PlayerPrefs are saved then).
+        Console.CancelKeyPress += (sender, e) =>
+        {
+            e.Cancel = true;
+            quit = true;
+        };
         long frames = args.Length > 1 ? long.Parse(args[1]) : long.MaxValue;
-        for (long i = 0; i < frames; i++)
+        for (long i = 0; i < frames && !quit; i++)
         {
             Host.RunFrame();
             Thread.Sleep(33);
