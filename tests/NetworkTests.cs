@@ -44,7 +44,7 @@ public class MessageBufferTests
     }
 
     [Fact]
-    public void AShortFrameIsKeptAndAZeroLengthIsSkipped()
+    public void AShortFrameIsKeptUntilItsRestArrivesAndAZeroLengthIsSkipped()
     {
         Scene.New();
         MessageBuffer buffer = new MessageBuffer();
@@ -54,6 +54,8 @@ public class MessageBufferTests
         buffer.DecodeMsg(cut, 6, queue, bytes);
         Assert.Empty(queue);
         Assert.Equal(6, bytes.Position());
+        buffer.DecodeMsg(new byte[] { cut[6], cut[7], cut[8] }, 3, queue, bytes);
+        Assert.Equal("hello", Encoding.UTF8.GetString(((Message)queue.Dequeue()).Payload));
 
         buffer.DecodeMsg(new byte[] { 0, 0, 0, 0 }, 4, queue, bytes);
         Assert.Empty(queue);

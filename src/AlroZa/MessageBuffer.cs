@@ -121,7 +121,6 @@ namespace AlroZa
 				return;
 			}
 
-			msgBuf.Clear ();
 			msgBuf.Put (receiveBytes, size);  // 把接受到的字节码装入本次解码的缓冲值中
 			msgBuf.Flip ();  // 将limit设置为position所指向位置的值，position设置为0
 			while (msgBuf.Remaining () >= Message.MinMsgLen)  // 是否还有可读数据
