@@ -32,9 +32,9 @@ public class UITest : MonoBehaviour, IPointerDownHandler, IPointerUpHandler ,IPo
         GameObject current = data.pointerCurrentRaycast.gameObject;
         for (int i = 0; i < results.Count; i++)
         {
-            // Skips the object the event system already delivered to, so it does not get the event
-            // twice.
-            if (current != results[i].gameObject)
+            // Skips the object the event system already delivered to, and this one, whose handlers
+            // would pass the event on again.
+            if (current != results[i].gameObject && gameObject != results[i].gameObject)
             {
                 ExecuteEvents.Execute(results[i].gameObject, data, function);
             }

@@ -117,5 +117,12 @@ public class UITests
         pass.OnPointerClick(data);
         Assert.Equal(new[] { "down", "up", "click", "submit" }, below.calls);
         Assert.Empty(own.calls);
+
+        GameObject label = new GameObject("Label");
+        label.transform.SetParent(top.transform);
+        data.pointerCurrentRaycast = new RaycastResult { gameObject = label };
+        pass.OnPointerClick(data);
+        Assert.Equal(new[] { "down", "up", "click", "submit", "click", "submit" }, below.calls);
+        Assert.Empty(own.calls);
     }
 }
