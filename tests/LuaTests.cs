@@ -60,11 +60,11 @@ public class LuaManagerTests
         lua.Import("counted");
         lua.Import("counted");
         Assert.Equal(1L, lua.GlobalLuaEnv.Global.Get<long>("count"));
-        Assert.True(lua.ClearCache("counted.lua"));
+        Assert.True(lua.ClearCache("counted"));
         lua.Import("counted");
         object result;
         lua.TryImport("counted", out result);
-        Assert.Equal(3L, result);
+        Assert.Equal(2L, result);
         lua.ClearAllCache();
         LuaManager.CacheMode = false;
         try
@@ -76,7 +76,7 @@ public class LuaManagerTests
         {
             LuaManager.CacheMode = true;
         }
-        Assert.Equal(5L, lua.GlobalLuaEnv.Global.Get<long>("count"));
+        Assert.Equal(4L, lua.GlobalLuaEnv.Global.Get<long>("count"));
     }
 
     [Fact]

@@ -11,8 +11,7 @@ namespace AlroZa
     {
 
         /// <summary>
-        /// Keyed by the exact name DoImportScript receives. Import appends .lua but TryImport does
-        /// not, so the two store separate entries for one script.
+        /// Keyed by the exact name DoImportScript receives, which Import and TryImport share.
         /// </summary>
         private Dictionary<string, object> _importCache = new Dictionary<string, object>();
         private LuaEnv _luaEnv;
@@ -66,9 +65,7 @@ namespace AlroZa
         {
             // Dots become backslashes and everything up to the last slash is dropped, for example
             // ui/login.view becomes login\view and then LuaScripts/login\view.lua. A name without
-            // a slash is kept whole. A .lua ending, which Import appends, is dropped first.
-            if (luaPath.EndsWith(".lua"))
-                luaPath = luaPath.Substring(0, luaPath.Length - 4);
+            // a slash is kept whole.
             luaPath = luaPath.Replace('.', '\\');
             luaPath = luaPath.Substring(luaPath.LastIndexOf('/') + 1);
             byte[] file;
@@ -146,7 +143,7 @@ namespace AlroZa
 
         public object Import(string fileName)
         {
-            return DoImportScript(fileName + ".lua");
+            return DoImportScript(fileName);
         }
 
         public bool TryImport(string fileName, out object result)
