@@ -53,6 +53,19 @@ public class ServiceTests
     }
 
     [Fact]
+    public void AnEmptyConfigBodyIsRetriedUntilItParses()
+    {
+        MonoBehaviour host = new GameObject("Host").AddComponent<UpdateManager>();
+        string file = Path.Combine(Application.persistentDataPath, "config.json");
+        File.WriteAllText(file, "");
+        GameConfig loaded = null;
+        ConfigManager<GameConfig>.Instance.Init(host, new Uri(file).AbsoluteUri, (c) => loaded = c);
+        Scene.Until(() => Count("config url:") == 2);
+        File.Copy(Path.Combine(AppContext.BaseDirectory, "config.json"), file, true);
+        Scene.Until(() => loaded != null);
+    }
+
+    [Fact]
     public void EventsGoToBothAnalyticsWithTheUserLabel()
     {
         PlayerPrefs.SetString("userLabel", "A");

@@ -10,7 +10,7 @@ using UnityEngine.Networking;
 
 namespace UnityEngine
 {
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, IDisposable
     {
         private readonly Task<WebFetch.Reply> task;
 
@@ -28,6 +28,11 @@ namespace UnityEngine
 
         // Null on a 2xx answer, else the failure or the status line.
         public string error => task.Result.error;
+
+        // Nothing native is held: the request's task ends by itself.
+        public void Dispose()
+        {
+        }
     }
 
     internal static class WebFetch
@@ -79,7 +84,7 @@ namespace UnityEngine
 
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         private volatile bool done;
 
@@ -110,6 +115,12 @@ namespace UnityEngine.Networking
                 operation.done = true;
             });
             return operation;
+        }
+
+        // Lets go of the download handler, as Unity's request does with its own.
+        public void Dispose()
+        {
+            downloadHandler = null;
         }
     }
 

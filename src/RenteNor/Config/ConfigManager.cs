@@ -70,7 +70,7 @@ namespace RenteNor.Config
         private IEnumerator loadConfig()
         {
             string url = string.Format(remoteURL, Application.version, GameUtils.ConvertTimeMillis(GameUtils.CurrentTimeMillis()));
-            WWW www = new WWW(url);
+            using WWW www = new WWW(url);
 
             Debug.Log("config url:" + url);
             yield return www;
@@ -88,17 +88,27 @@ namespace RenteNor.Config
 
             Debug.Log(www.text);
 
-            _configGroup = JsonUtility.FromJson<GameConfigGroup<T>>(www.text);
+            // A body that does not parse is retried like a connection problem.
+            try
+            {
+                _configGroup = JsonUtility.FromJson<GameConfigGroup<T>>(www.text);
 
-            string userLabel = GetUserLabel();
-            Debug.Log("UserLabel:" + userLabel);
+                string userLabel = GetUserLabel();
+                Debug.Log("UserLabel:" + userLabel);
 
-            config = _configGroup.GetConfigByLabel(userLabel);
+                config = _configGroup.GetConfigByLabel(userLabel);
 
-            userLabel = config.getUserLabel();
+                userLabel = config.getUserLabel();
 
-            PlayerPrefs.SetString("userLabel", userLabel);
-            Debug.Log("UserLabel:" + userLabel);
+                PlayerPrefs.SetString("userLabel", userLabel);
+                Debug.Log("UserLabel:" + userLabel);
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+                configLoaded = false;
+                yield break;
+            }
 
             yield return 0;
         }
