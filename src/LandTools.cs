@@ -93,16 +93,16 @@ public partial class LandTools
 
 
 
-        var color = CalculationColor.GetRGBA(land.texture).r;
+        var color = CalculationColor.GetRGBA(land.texture);
 
-        var r = color / 255.0f;
-        var g = color / 255.0f;
-        var b = color / 255.0f;
+        var r = color.r / 255.0f;
+        var g = color.g / 255.0f;
+        var b = color.b / 255.0f;
         if (CalculationColor.GetHue(new Color(r, g, b)) < 0.6f)
         {
-            r = color / 255.0f + 0.8f;
-            g = color / 255.0f + 0.8f;
-            b = color / 255.0f + 0.8f;
+            r = color.r / 255.0f + 0.8f;
+            g = color.g / 255.0f + 0.8f;
+            b = color.b / 255.0f + 0.8f;
         }
         if (land.land_name == "新手指引")
         {
@@ -161,7 +161,7 @@ public partial class LandTools
     /// </summary>
     private static IEnumerator LoadImage(string url, UnityAction<Sprite> completeAction)
     {
-        UnityWebRequest request = new UnityWebRequest(url);
+        using UnityWebRequest request = new UnityWebRequest(url);
         DownloadHandlerTexture downloadTexture = new DownloadHandlerTexture(true);
         request.downloadHandler = downloadTexture;
         yield return request.SendWebRequest();

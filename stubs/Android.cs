@@ -16,7 +16,7 @@ namespace UnityEngine
         }
     }
 
-    public class AndroidJavaObject
+    public class AndroidJavaObject : IDisposable
     {
         internal readonly string className;
 
@@ -28,6 +28,11 @@ namespace UnityEngine
         public T Call<T>(string methodName, params object[] args) => Device.Convert<T>(Device.Invoke(this, methodName, args));
 
         public void Call(string methodName, params object[] args) => Device.Invoke(this, methodName, args);
+
+        // No Java reference is held, so there is none to release.
+        public void Dispose()
+        {
+        }
     }
 
     public class AndroidJavaClass : AndroidJavaObject

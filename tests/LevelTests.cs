@@ -66,8 +66,7 @@ public class LevelTests
         Scene.Until(() => ++frames >= 0 && front.Concat(back).All(x => x.sprite != null));
         Scene.Frames(600 - frames);
         Assert.All(front.Concat(back), (x) => Assert.Equal(4, x.sprite.texture.width));
-        float tint = 25 / 255.0f + 0.8f;
-        Assert.All(back, (x) => Assert.Equal(new[] { tint, tint, tint }, new[] { x.color.r, x.color.g, x.color.b }, new FloatNear()));
+        Assert.All(back, (x) => Assert.Equal(new[] { 25 / 255f + 0.8f, 90 / 255f + 0.8f, 90 / 255f + 0.8f }, new[] { x.color.r, x.color.g, x.color.b }, new FloatNear()));
         Assert.All(front, (x) => Assert.Equal(new[] { 1f, 1f, 1f }, new[] { x.color.r, x.color.g, x.color.b }, new FloatNear()));
         Assert.All(back, (x) => Assert.InRange(x.color.a, 0f, 0.5f));
         Assert.All(front, (x) => Assert.InRange(x.color.a, 0.8f, 1f));

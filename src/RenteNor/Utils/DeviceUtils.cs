@@ -10,10 +10,10 @@ namespace RenteNor.Utils
         //取idfa
         public static string getDeviceIdfa()
         {
-            AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-            AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
-            AndroidJavaObject contentResolver = activity.Call<AndroidJavaObject>("getContentResolver");
-            AndroidJavaClass secure = new AndroidJavaClass("android.provider.Settings$Secure");
+            using AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+            using AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+            using AndroidJavaObject contentResolver = activity.Call<AndroidJavaObject>("getContentResolver");
+            using AndroidJavaClass secure = new AndroidJavaClass("android.provider.Settings$Secure");
             string android_id = secure.CallStatic<string>("getString", contentResolver, "android_id");
             return android_id;
         }

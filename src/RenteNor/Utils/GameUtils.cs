@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Web;
 using UnityEngine;
 
 namespace RenteNor.Utils
@@ -93,7 +94,7 @@ namespace RenteNor.Utils
         public static string DictionaryToJson(Dictionary<string, string> dict)
         {
             var entries = dict.Select(d =>
-                string.Format("\"{0}\": \"{1}\"", d.Key, d.Value));
+                string.Format("\"{0}\": \"{1}\"", HttpUtility.JavaScriptStringEncode(d.Key), HttpUtility.JavaScriptStringEncode(d.Value)));
             return "{" + string.Join(",", entries.ToArray()) + "}";
         }
 
